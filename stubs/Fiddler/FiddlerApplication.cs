@@ -43,13 +43,13 @@ namespace Fiddler
             }
 
             var proxy = new Proxy(PROXY_PORT);
-            Raise(FiddlerBoot);
-            Raise(FiddlerAttach);
+            FiddlerBoot?.Invoke();
+            FiddlerAttach?.Invoke();
 
             Application.Run(UI);
 
-            Raise(FiddlerDetach);
-            Raise(FiddlerShutdown);
+            FiddlerDetach?.Invoke();
+            FiddlerShutdown?.Invoke();
             foreach (IFiddlerExtension extension in extensions)
             {
                 extension.OnBeforeUnload();
@@ -81,41 +81,25 @@ namespace Fiddler
             return extensions;
         }
 
-        private static void Raise(SimpleEventHandler handler)
-        {
-            if (handler != null)
-            {
-                handler();
-            }
-        }
-
-        private static void Raise(SessionStateHandler handler, Session session)
-        {
-            if (handler != null)
-            {
-                handler(session);
-            }
-        }
-
         internal static void RaiseBeforeRequest(Session session)
         {
-            Raise(BeforeRequest, session);
+            BeforeRequest?.Invoke(session);
         }
 
         internal static void RaiseResponse(Session session)
         {
-            Raise(ResponseHeadersAvailable, session);
-            Raise(BeforeResponse, session);
+            ResponseHeadersAvailable?.Invoke(session);
+            BeforeResponse?.Invoke(session);
         }
 
         internal static void RaiseAfterSessionComplete(Session session)
         {
-            Raise(AfterSessionComplete, session);
+            AfterSessionComplete?.Invoke(session);
         }
 
         internal static void RaiseBeforeReturningError(Session session)
         {
-            Raise(BeforeReturningError, session);
+            BeforeReturningError?.Invoke(session);
         }
     }
 }

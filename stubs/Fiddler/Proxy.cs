@@ -166,7 +166,7 @@ namespace Fiddler
         /// from /proc/net/tcp (or tcp6), then the process whose /proc/PID/fd holds that socket.
         /// </summary>
         /// <returns>The process id, or 0 when not found.</returns>
-        internal static int FindProcessID(int clientPort)
+        private static int FindProcessID(int clientPort)
         {
             string inode = FindSocketInode("/proc/net/tcp", clientPort) ?? FindSocketInode("/proc/net/tcp6", clientPort);
             if (inode == null)
