@@ -109,7 +109,8 @@ namespace Fiddler
             }
 
             // Status line: version, code, reason.
-            string[] status = ReadHead(new MemoryStream(response.ToArray()))[0].Split(new[] { ' ' }, 3);
+            response.Position = 0;
+            string[] status = ReadHead(response)[0].Split(new[] { ' ' }, 3);
             session.ResponseCode = int.Parse(status[1]);
             session.ResponseStatusText = status.Length > 2 ? status[2] : string.Empty;
             FiddlerApplication.RaiseResponse(session);
