@@ -68,8 +68,7 @@ namespace HAR.Exporter.Client
         {
             FiddlerOperationResult result = new FiddlerOperationResult();
 
-            // Starts as Success so that service statuses with no mapping in the switch leave the
-            // result as Success.
+            // Starts as Success; every other service status maps to a failure in the switch.
             result.Status = FiddlerOperationStatus.Success;
             processID = 0;
 
@@ -103,10 +102,10 @@ namespace HAR.Exporter.Client
                                     result.Status = FiddlerOperationStatus.SearchTextIsEmpty;
                                 }
                                 break;
-                            // UnknownError, Invalid and other unmapped statuses fall through here
-                            // and leave Success in place.
+                            // UnknownError, Invalid and other unmapped statuses are failures too.
                             default:
                                 {
+                                    result.Status = FiddlerOperationStatus.UnexpectedSearchPidError;
                                     break;
                                 }
                         }
@@ -174,10 +173,15 @@ namespace HAR.Exporter.Client
                                     result.Status = FiddlerOperationStatus.ExportHarProcessIDInvalidAndMarkerInvalid;
                                 }
                                 break;
-                            // ExportHarProcessIDInvalid has no case here, so that service status
-                            // is reported as Success.
+                            case ServiceOperationStatus.ExportHarProcessIDInvalid:
+                                {
+                                    result.Status = FiddlerOperationStatus.ExportHarProcessIDInvalid;
+                                }
+                                break;
+                            // Unmapped statuses are failures too.
                             default:
                                 {
+                                    result.Status = FiddlerOperationStatus.ExportHarError;
                                     break;
                                 }
                         }
@@ -253,7 +257,7 @@ namespace HAR.Exporter.Client
         }
 
         /// <summary>
-        /// Asks the service to close the proxy; only CloseFiddlerError maps to a failure status.
+        /// Asks the service to close the proxy; any status other than Success is a CloseFiddlerError.
         /// </summary>
         public FiddlerOperationResult FiddlerStop()
         {
@@ -281,6 +285,7 @@ namespace HAR.Exporter.Client
 
                             default:
                                 {
+                                    result.Status = FiddlerOperationStatus.CloseFiddlerError;
                                     break;
                                 }
                         }
@@ -307,7 +312,7 @@ namespace HAR.Exporter.Client
         }
 
         /// <summary>
-        /// Asks the service to clear the capture log; only ClearLogError maps to a failure status.
+        /// Asks the service to clear the capture log; any status other than Success is a ClearLogError.
         /// </summary>
         public FiddlerOperationResult FiddlerClear()
         {
@@ -334,6 +339,7 @@ namespace HAR.Exporter.Client
                                 break;
                             default:
                                 {
+                                    result.Status = FiddlerOperationStatus.ClearLogError;
                                     break;
                                 }
                         }
