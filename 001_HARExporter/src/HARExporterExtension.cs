@@ -27,6 +27,7 @@ namespace HAR.Exporter
 
         private ExtensionContext _context = null;
         private object _clearDataSyncRoot = null;
+        private ServiceHost _serviceHost = null;
 
         /// <summary>
         /// Initialize things...
@@ -42,6 +43,9 @@ namespace HAR.Exporter
         public HARExporterExtension()
         {
             LogUtils.ConfigureLogging();
+
+            _context = new ExtensionContext();
+            _clearDataSyncRoot = new object();
             
             //subscribe to Fiddler events
             HookupEvents();
@@ -50,9 +54,6 @@ namespace HAR.Exporter
             HookupServiceEvents();
 
             _instance = this;
-
-            _context = new ExtensionContext();
-            _clearDataSyncRoot = new object();
         }
 
         /// <summary>
@@ -61,6 +62,12 @@ namespace HAR.Exporter
         public void OnBeforeUnload()
         {
             _log.Debug("Entering OnBeforeLoad");
+
+            if (_serviceHost != null)
+            {
+                _serviceHost.Close();
+                _serviceHost = null;
+            }
 
             if (_context != null)
             {
@@ -88,6 +95,7 @@ namespace HAR.Exporter
             {
                 var host = new ServiceHost(typeof(WebLogService));
                 host.Open();
+                _serviceHost = host;
             }
             catch (Exception ex)
             {
@@ -372,7 +380,10 @@ namespace HAR.Exporter
                 {
                     _log.Debug("Exporting sessions");
 
-                    DoExport(e.ExportPath, e.ZipFile, searchResults.ToArray());
+                    if (!DoExport(e.ExportPath, e.ZipFile, searchResults.ToArray()))
+                    {
+                        throw new InvalidOperationException(string.Format("WebLog: Export to {0} failed.", e.ExportPath));
+                    }
 
                     _log.Debug("Finished exporting sessions");
                 }
