@@ -14,14 +14,14 @@ namespace HAR.Exporter.IPC
     {
         public ServiceOperationResult GetProcessByString(string text)
         {
-            ServiceOperationResult runTestResult = new ServiceOperationResult();
+            ServiceOperationResult result = new ServiceOperationResult();
 
             // Check input arguments
             if (string.IsNullOrEmpty(text))
             {
-                runTestResult.Data = null;
-                runTestResult.Status = ServiceOperationStatus.SearchTextEmpty;
-                return runTestResult;
+                result.Data = null;
+                result.Status = ServiceOperationStatus.SearchTextEmpty;
+                return result;
             }
 
             // Search Pid by text
@@ -31,15 +31,15 @@ namespace HAR.Exporter.IPC
             OnGetProcessByString(this, args);
             if (args.Error != null)
             {
-                runTestResult.Status = ServiceOperationStatus.SearchPidError;
-                runTestResult.StatusMessage = args.Error.Message;
+                result.Status = ServiceOperationStatus.SearchPidError;
+                result.StatusMessage = args.Error.Message;
             }
             else
             {
-                runTestResult.Status = ServiceOperationStatus.Success;
-                runTestResult.Data = args.Pid;
+                result.Status = ServiceOperationStatus.Success;
+                result.Data = args.Pid;
             }
-            return runTestResult;
+            return result;
         }
 
         public ServiceOperationResult ExportHar(int processID, string marker, string exportPath, bool removeMarker, bool zipFile)
