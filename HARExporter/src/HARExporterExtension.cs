@@ -61,7 +61,7 @@ namespace HAR.Exporter
         /// </summary>
         public void OnBeforeUnload()
         {
-            _log.Debug("Entering OnBeforeLoad");
+            _log.Debug("Entering OnBeforeUnload");
 
             if (_serviceHost != null)
             {
@@ -76,7 +76,7 @@ namespace HAR.Exporter
                 _context = null;
             }
 
-            _log.Debug("Leaving OnBeforeLoad");
+            _log.Debug("Leaving OnBeforeUnload");
         }
 
         /// <summary>
