@@ -10,7 +10,7 @@ using Xunit;
 namespace HAR.Exporter.Tests
 {
     /// <summary>
-    /// The extension's jobs in the running host: requests through its proxy, calls through its service.
+    /// What the extension does in the running host: requests through its proxy, calls through its service.
     /// </summary>
     public class HostTests : IClassFixture<HostFixture>
     {

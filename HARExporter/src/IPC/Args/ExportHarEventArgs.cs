@@ -40,7 +40,7 @@ namespace HAR.Exporter.IPC.Args
         }
 
         /// <summary>
-        /// Passed through from the caller unchanged; the shown code does not read it here.
+        /// When set with a marker, the sessions whose path holds the marker are left out of the export.
         /// </summary>
         public bool RemoveMarker
         {
