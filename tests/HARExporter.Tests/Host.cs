@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using Fiddler;
 using HAR.Exporter.Client;
 using Xunit;
 
@@ -25,7 +26,7 @@ namespace HAR.Exporter.Tests
         /// </summary>
         public static void Fetch(string url)
         {
-            using (var client = new TcpClient("127.0.0.1", 8888) { ReceiveTimeout = 10000 })
+            using (var client = new TcpClient("127.0.0.1", FiddlerApplication.PROXY_PORT) { ReceiveTimeout = 10000 })
             {
                 NetworkStream stream = client.GetStream();
                 byte[] request = Encoding.ASCII.GetBytes(string.Format("GET {0} HTTP/1.1\r\nHost: {1}\r\n\r\n", url, new Uri(url).Authority));

@@ -13,9 +13,7 @@ namespace HAR.Exporter.Client.Utils
         {
             get
             {
-                WebLogServiceClient proxy = null;
-
-                proxy = new WebLogServiceClient();
+                WebLogServiceClient proxy = new WebLogServiceClient();
                 proxy.Open();
 
                 return proxy;
